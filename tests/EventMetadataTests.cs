@@ -54,7 +54,12 @@ public class EventMetadataTests
 		var declared = Declared();
 		Assert.Equal(EventNames.OrderBy(n => n), declared.Keys.OrderBy(n => n));
 		foreach (var text in declared.Values)
-			Assert.All(Objects(text), obj => Assert.Matches(@"^\{handler:'\w+',iparms:\[.*\],oparms:\[.*\]\}$", obj));
+		{
+			var objects = Objects(text);
+			Assert.NotEmpty(objects);
+			Assert.Equal(text, string.Concat(objects));
+			Assert.All(objects, obj => Assert.Matches(@"^\{handler:'\w+',iparms:\[.*\],oparms:\[.*\]\}$", obj));
+		}
 	}
 
 	[Fact]
