@@ -116,8 +116,6 @@ namespace GeneXus.Programs
             // 05/03/2024 14:30:00 fills every position.
             setEventMetadata("VALIDV_EVULTFECMODEVALUADO","{handler:'Validv_Evultfecmodevaluado',iparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]");
             setEventMetadata("VALIDV_EVULTFECMODEVALUADO",",oparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]}");
-            setEventMetadata("VALIDV_EVULTFECMODEVALUADO","{handler:'Validv_Evultfecmodevaluado',iparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]");
-            setEventMetadata("VALIDV_EVULTFECMODEVALUADO",",oparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]}");
             setEventMetadata("NULL","{handler:'Validv_Gxv10',iparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]");
             setEventMetadata("NULL",",oparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]}");
             setEventMetadata("NULL","{handler:'Validv_Gxv12',iparms:[{av:'AV49EvPostulado',fld:'vEVPOSTULADO',pic:'9'},{av:'AV29EvFeedback',fld:'vEVFEEDBACK',pic:'9'}]");
