@@ -60,7 +60,7 @@ public class EventMetadataTests
 			Assert.Equal(text, string.Concat(objects));
 			Assert.All(objects, obj => Assert.Matches(@"^\{handler:'\w+',iparms:\[.*\],oparms:\[.*\]\}$", obj));
 		}
-		var handlers = AllObjects().Select(obj => Regex.Match(obj, @"handler:'(\w+)'").Groups[1].Value).ToList();
+		var handlers = declared.Values.SelectMany(Objects).Select(obj => Regex.Match(obj, @"handler:'(\w+)'").Groups[1].Value).ToList();
 		Assert.Equal(handlers.Distinct(), handlers);
 	}
 
